@@ -54,7 +54,7 @@ namespace RennoFen
                     prefix: new HarmonyMethod(typeof(Plugin), nameof(CorrectTransientEmptyVisual)));
             }
 
-            Logger.LogInfo("RenlevanEssentials Dynamic Storage Piles Patch v2.1.1 loaded.");
+            Logger.LogInfo("RenlevanEssentials Dynamic Storage Piles Patch v" + PluginVersion + " loaded.");
         }
 
         // Correct the visual fill fraction from the pile's actual inventory.
