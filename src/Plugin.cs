@@ -21,6 +21,8 @@ namespace RennoFen
         private static FieldInfo visualStackInventoryField;
         private static MethodInfo visualStackSetVisualsMethod;
         private static MethodInfo slotsUsedPercentageMethod;
+        // True while a refresh sets the visuals, so that call starts no further refresh.
+        private static bool refreshing;
 
         private void Awake()
         {
@@ -84,7 +86,7 @@ namespace RennoFen
                 }
 
                 MonoBehaviour host = __instance as MonoBehaviour;
-                if (host != null)
+                if (host != null && !refreshing)
                 {
                     // The coroutine runs on the pile's own behaviour, so Unity stops it if that
                     // pile is destroyed.
@@ -125,11 +127,14 @@ namespace RennoFen
                 float actualFill = Convert.ToSingle(slotsUsedPercentageMethod.Invoke(inventory, null));
                 // The single argument is the float fill fraction, matching the patched method's
                 // fillPercentage parameter.
+                refreshing = true;
                 visualStackSetVisualsMethod.Invoke(instance, new object[] { actualFill });
             }
             catch
             {
             }
+
+            refreshing = false;
         }
 
         private void OnDestroy()

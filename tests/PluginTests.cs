@@ -82,6 +82,9 @@ public sealed class PluginTests : IDisposable
         pile.inventory.AddItem();
         MonoBehaviour.EndFrame();
         Assert.Equal(40f, pile.ShownPercentage);
+        pile.inventory.AddItem();
+        MonoBehaviour.EndFrame(); // the refresh starts no other
+        Assert.Equal(40f, pile.ShownPercentage);
     }
 
     [Fact]
