@@ -56,7 +56,7 @@ namespace RennoFen
                     prefix: new HarmonyMethod(typeof(Plugin), nameof(CorrectTransientEmptyVisual)));
             }
 
-            Logger.LogInfo("RenlevanEssentials Dynamic Storage Piles Patch v" + PluginVersion + " loaded.");
+            Logger.LogInfo(PluginName + " v" + PluginVersion + " loaded.");
         }
 
         // Correct the visual fill fraction from the pile's actual inventory.
