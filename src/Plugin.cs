@@ -59,7 +59,7 @@ namespace RennoFen
             Logger.LogInfo(PluginName + " v" + PluginVersion + " loaded.");
         }
 
-        // Correct the visual fill fraction from the pile's actual inventory.
+        // Correct the visual fill percentage from the pile's actual inventory.
         // The visuals can also be cleared right after a change; restore them next frame.
         private static void CorrectTransientEmptyVisual(object __instance, ref float fillPercentage)
         {
@@ -78,8 +78,8 @@ namespace RennoFen
 
                 float actualFill = Convert.ToSingle(slotsUsedPercentageMethod.Invoke(inventory, null));
                 // Overwrite only when the inventory reports some fill, or when the caller already
-                // asked for empty. Incoming 0 with actual 0.05 becomes 0.05, while incoming 0.4
-                // with actual 0 keeps 0.4.
+                // asked for empty. Incoming 0 with actual 5 becomes 5, while incoming 40
+                // with actual 0 keeps 40.
                 if (actualFill > 0f || fillPercentage <= 0f)
                 {
                     fillPercentage = actualFill;
@@ -125,7 +125,7 @@ namespace RennoFen
                 }
 
                 float actualFill = Convert.ToSingle(slotsUsedPercentageMethod.Invoke(inventory, null));
-                // The single argument is the float fill fraction, matching the patched method's
+                // The single argument is the float fill percentage, matching the patched method's
                 // fillPercentage parameter.
                 refreshing = true;
                 visualStackSetVisualsMethod.Invoke(instance, new object[] { actualFill });
